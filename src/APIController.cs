@@ -7,7 +7,7 @@ public class APIController : MonoBehaviour
     /// <summary>
     /// Sends the whole recorded credit history as one JSON POST and only logs the outcome.
     /// </summary>
-    public static IEnumerable UploadData()
+    public static IEnumerator UploadData()
     {
         var lst = DBOperations.ReadCreditHistory();
         string jsonString = JsonUtility.ToJson(lst);
