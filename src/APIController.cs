@@ -16,7 +16,7 @@ public class APIController : MonoBehaviour
         byte[] byteData = System.Text.Encoding.ASCII.GetBytes(jsonString.ToCharArray());
         var url = GameConstants.APIURL + "Post";
 
-        UnityWebRequest wwwUpload = new UnityWebRequest(url, "POST");
+        using UnityWebRequest wwwUpload = new UnityWebRequest(url, "POST");
         wwwUpload.uploadHandler = new UploadHandlerRaw(byteData);
         wwwUpload.SetRequestHeader("Content-Type", "application/json");
 

@@ -55,6 +55,7 @@ public class AdManager : MonoBehaviour
     {
         bannerview.Hide();
         bannerview.Destroy();
+        bannerview = new BannerView(BannerID, AdSize.Banner, AdPosition.Bottom);
     }
     
     /// <summary>

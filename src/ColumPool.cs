@@ -106,8 +106,7 @@ public class ColumPool : MonoBehaviour
 
     void CreateFruit()
     {
-        // With the default 10, the fruit gap falls from 10 s to 5 s. From 11 upward, fruit is due
-        // again on the next step.
+        // With the default 10, the fruit gap falls from 10 s to 5 s.
         if (GameConstants.flyDistance <= 50)
         {
             timeSinceLastFruitSpawned = 0f;
@@ -118,19 +117,19 @@ public class ColumPool : MonoBehaviour
         }
         else if (GameConstants.flyDistance > 100 & GameConstants.flyDistance <= 200)
         {
-            timeSinceLastFruitSpawned = 11f;
+            timeSinceLastFruitSpawned = 5f;
         }
         else if (GameConstants.flyDistance > 200 && GameConstants.flyDistance <= 300)
         {
-            timeSinceLastFruitSpawned = 17f;
+            timeSinceLastFruitSpawned = 5f;
         }
         else if (GameConstants.flyDistance > 300 && GameConstants.flyDistance <= 500)
         {
-            timeSinceLastFruitSpawned = 21f;
+            timeSinceLastFruitSpawned = 5f;
         }
         else if (GameConstants.flyDistance > 500)
         {
-            timeSinceLastFruitSpawned = 27f;
+            timeSinceLastFruitSpawned = 5f;
         }
 
         float spawnYPosition = Random.Range(columnMin, columnMax);
@@ -139,8 +138,7 @@ public class ColumPool : MonoBehaviour
 
     void CreateCoin()
     {
-        // With the default 4.5, coins come every 4.5 s at first and are due again right away past
-        // 400.
+        // With the default 4.5, coins come every 4.5 s at first and every second past 300.
         if (GameConstants.flyDistance <= 50)
         {
             timeSinceLastCoinSpawned = 0f;
@@ -163,11 +161,11 @@ public class ColumPool : MonoBehaviour
         }
         else if (GameConstants.flyDistance > 400 && GameConstants.flyDistance <= 500)
         {
-            timeSinceLastCoinSpawned = 4.5f;
+            timeSinceLastCoinSpawned = 3.5f;
         }
         else if (GameConstants.flyDistance > 500)
         {
-            timeSinceLastCoinSpawned = 5.5f;
+            timeSinceLastCoinSpawned = 3.5f;
         }
 
         float spawnYPosition = Random.Range(columnMin, columnMax);

@@ -1,6 +1,6 @@
 // Stand-in for the Google Mobile Ads SDK: only the members that AdInitializer and AdManager call.
-// Loads succeed at once (a rewarded load fails while NoFill is set), a show uses the ad up, and
-// each show is logged with Debug.Log.
+// Loads succeed at once (a rewarded load fails while NoFill is set, a destroyed banner loads no
+// more), a show uses the ad up, and each show is logged with Debug.Log.
 using System;
 using UnityEngine;
 
@@ -37,17 +37,17 @@ namespace GoogleMobileAds.Api
     public class BannerView
     {
         readonly string id;
-        bool loaded;
+        bool loaded, destroyed;
 
         public BannerView(string adUnitId, AdSize size, AdPosition position) => id = adUnitId;
 
-        public void LoadAd(AdRequest request) => loaded = true;
+        public void LoadAd(AdRequest request) => loaded = !destroyed;
 
         public void Show() => Debug.Log(loaded ? "Banner shown: " + id : "No banner loaded");
 
         public void Hide() => Debug.Log("Banner hidden: " + id);
 
-        public void Destroy() => loaded = false;
+        public void Destroy() => (loaded, destroyed) = (false, true);
     }
 
     public class InterstitialAd

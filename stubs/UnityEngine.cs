@@ -487,7 +487,7 @@ namespace UnityEngine.Networking
     public record UploadHandlerRaw(byte[] data);
 
     // Sends the request, with its content headers, through System.Net.Http.
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         static readonly HttpClient client = new HttpClient();
         readonly string url, method;
@@ -504,6 +504,8 @@ namespace UnityEngine.Networking
         }
 
         public void SetRequestHeader(string name, string value) => headers.Add((name, value));
+
+        public void Dispose() { }
 
         public AsyncOperation SendWebRequest() => new AsyncOperation(Send());
 

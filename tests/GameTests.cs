@@ -218,9 +218,11 @@ public class GameTests
         Assert.Equal((5, 2, 2, 1, 1), (columns.Count, columns.Count(c => c.position.x == 12), Count("Coin"), Count("Fruit"), Count("Poison")));
         Assert.All(new[] { "Coin", "Fruit", "Poison" }.SelectMany(GameObject.FindGameObjectsWithTag), g => Assert.Equal(12, g.transform.position.x));
         Assert.InRange(GameConstants.flyDistance, 10, 10.3f);
+        GameConstants.flyDistance = 150;
+        Wait(10);
         GameConstants.flyDistance = 600;
         Wait(4.5f);
-        Assert.True(Count("Coin") > 30);
+        Assert.True(Count("Fruit") < 4 && Count("Coin") < 12);
     }
 
     [Fact]
@@ -319,7 +321,8 @@ public class GameTests
         RewardBasedVideoAd.Instance.NoFill = false;
         AdManager.ShowIntersttatialAd();
         AdManager.HideBannerAdBottom();
-        Assert.Matches("^Interstitial shown.*\nRewarded video shown\nInterstitial shown.*\nBanner hidden.*\n$", Flush());
+        Load("Menu");
+        Assert.Matches("^Interstitial shown.*\nRewarded video shown\nInterstitial shown.*\nBanner hidden.*\nAds initialised.*\nBanner shown.*\n$", Flush());
     }
 
     [Fact]
