@@ -9,11 +9,10 @@ public class APIController : MonoBehaviour
     /// </summary>
     public static IEnumerator UploadData()
     {
-        var lst = DBOperations.ReadCreditHistory();
-        string jsonString = JsonUtility.ToJson(lst);
+        string jsonString = JsonUtility.ToJson(DBOperations.ReadCreditHistory());
 
         // ASCII encoding turns any non-ASCII character into '?' before sending.
-        byte[] byteData = System.Text.Encoding.ASCII.GetBytes(jsonString.ToCharArray());
+        byte[] byteData = System.Text.Encoding.ASCII.GetBytes(jsonString);
         var url = GameConstants.APIURL + "Post";
 
         using UnityWebRequest wwwUpload = new UnityWebRequest(url, "POST");

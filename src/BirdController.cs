@@ -150,7 +150,7 @@ public class BirdController : MonoBehaviour
         StartCoroutine(ExecuteAfterTime());
     }
 
-    System.Collections.IEnumerator ExecuteAfterTime(bool isLoad = false, float time = 1)
+    IEnumerator ExecuteAfterTime(bool isLoad = false, float time = 1)
     {  
         yield return new WaitForSeconds(time);
 

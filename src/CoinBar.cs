@@ -13,7 +13,7 @@ public class CoinBar : MonoBehaviour
     // Use this for initialization
     void Start()
     {
-        coinText.text = (Convert.ToInt32(GameConstants.MaxAmount)).ToString();
+        coinText.text = Convert.ToInt32(GameConstants.MaxAmount).ToString();
     }
 
     // Update is called once per frame

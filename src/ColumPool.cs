@@ -40,7 +40,7 @@ public class ColumPool : MonoBehaviour
         columns = new GameObject[columnPoolSize];
         for (int i = 0; i < columnPoolSize; i++)
         {
-            columns[i] = (GameObject)Instantiate(columnPrefab, objectPoolPosition, Quaternion.identity);
+            columns[i] = Instantiate(columnPrefab, objectPoolPosition, Quaternion.identity);
         }
     }
 
@@ -101,7 +101,7 @@ public class ColumPool : MonoBehaviour
         }
 
         float spawnYPosition = Random.Range(columnMin, columnMax);
-        var posion = Instantiate(poisonPrefab, new Vector2(spawnXPosition, spawnYPosition), Quaternion.identity);
+        Instantiate(poisonPrefab, new Vector2(spawnXPosition, spawnYPosition), Quaternion.identity);
     }
 
     void CreateFruit()
@@ -133,7 +133,7 @@ public class ColumPool : MonoBehaviour
         }
 
         float spawnYPosition = Random.Range(columnMin, columnMax);
-        var fruit = Instantiate(fruitPrefab, new Vector2(spawnXPosition, spawnYPosition), Quaternion.identity);
+        Instantiate(fruitPrefab, new Vector2(spawnXPosition, spawnYPosition), Quaternion.identity);
     }
 
     void CreateCoin()
@@ -169,7 +169,7 @@ public class ColumPool : MonoBehaviour
         }
 
         float spawnYPosition = Random.Range(columnMin, columnMax);
-        var coin = Instantiate(coinPrefab, new Vector2(spawnXPosition, spawnYPosition), Quaternion.identity);
+        Instantiate(coinPrefab, new Vector2(spawnXPosition, spawnYPosition), Quaternion.identity);
     }
 
     void CreateColumn()
